@@ -18,6 +18,8 @@ public class Quadrant : MonoBehaviour
      * T3C2S2
      */
     public Dictionary<string, Dictionary<int, Shape>> shapeDictionary = new Dictionary<string, Dictionary<int, Shape>>();
+    // Shape modes (Shape.setMode) and mirror notifications (IpsoMirror.notify: 0 idle, else live).
+    public enum QuadrantModes { waiting = 0, placed = 1, inventory = 3, placing = 4, bounceReady = 0, bouncing = 1 }
     // Private Fields
     private float heightScale = 250f;
     private int quadSize;

@@ -55,7 +55,7 @@ public abstract class Shape : MonoBehaviour
         setMaterial();
 
         // The colour comes last because setColour writes to the renderer's material.
-        setColour(WorldGenerator.globalPalette.getColour(this.colourNum));
+        setColour(ShapeValues.globalPalette.getColour(this.colourNum));
     }
 
     /// <summary>
