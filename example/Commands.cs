@@ -163,10 +163,26 @@ public class Commands
         {
             text += particles.isPlaying ? " playing" : " stopped";
         }
-        else if (component is Renderer renderer && renderer.sharedMaterial != null && renderer.sharedMaterial.HasProperty("_Color"))
+        else if (component is Renderer renderer && renderer.sharedMaterial != null)
         {
-            Color colour = renderer.sharedMaterial.GetColor("_Color");
-            text += " _Color (" + f(colour.r) + ", " + f(colour.g) + ", " + f(colour.b) + ", " + f(colour.a) + ")";
+            Material material = renderer.sharedMaterial;
+            if (material.HasProperty("_Color"))
+            {
+                Color colour = material.GetColor("_Color");
+                text += " _Color (" + f(colour.r) + ", " + f(colour.g) + ", " + f(colour.b) + ", " + f(colour.a) + ")";
+            }
+            if (material.mainTexture != null)
+            {
+                text += " texture " + material.mainTexture.width + "x" + material.mainTexture.height;
+            }
+        }
+        else if (component is MeshFilter filter && filter.sharedMesh != null)
+        {
+            text += " " + filter.sharedMesh.vertexCount + " vertices";
+        }
+        else if (component is ReflectionProbe probe)
+        {
+            text += " " + probe.refreshMode;
         }
         else if (component is Light light)
         {

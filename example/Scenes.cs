@@ -36,11 +36,11 @@ public static class Scenes
         generator.meshHeightCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0.04f));
 
         GameObject ipso = new GameObject("Ipso");
-        ipso.transform.position = new Vector3(0, 21, 0);
+        ipso.transform.position = new Vector3(0, 20, 0);
         CharacterController controller = ipso.AddComponent<CharacterController>();
         IpsoMovement movement = ipso.AddComponent<IpsoMovement>();
 
-        GameObject ipsoCamera = child("Ipso Camera", ipso.transform, new Vector3(0, 0.6f, 0));
+        GameObject ipsoCamera = child("Ipso Camera", ipso.transform, new Vector3(0, 1.5f, 0));
         Camera camera = ipsoCamera.AddComponent<Camera>();
         ipsoCamera.AddComponent<CameraTracking>().ipsoBody = ipso.transform;
 
@@ -87,14 +87,14 @@ public static class Scenes
         GameObject floor = child("Floor", tower.transform, new Vector3(0, -0.25f, 0));
         floor.AddComponent<BoxCollider>().size = new Vector3(12, 0.5f, 12);
 
-        towerShape<IpsoMirror>(tower.transform, "Ipso Mirror", new Vector3(-2, -0.4f, 6), new Vector3(4, 5, 1), new CubeMesh(),
+        towerShape<IpsoMirror>(tower.transform, "Ipso Mirror", new Vector3(-2, 0, 6), new Vector3(4, 5, 1), new CubeMesh(),
             new ShapeConfig { id = "IPSOMIRROR", name = "Ipso Mirror", T = 1, C = 1, S = 2 });
 
-        Grabber grabber = towerShape<Grabber>(tower.transform, "Grabber", new Vector3(2, 1.6f - 0.5f, 3.83f), Vector3.one, new CubeMesh(),
+        Grabber grabber = towerShape<Grabber>(tower.transform, "Grabber", new Vector3(2, 1, 3.83f), Vector3.one, new CubeMesh(),
             new ShapeConfig { id = "GRABBER", name = "Grabber", T = 2, C = 2, S = 1 });
         grabber.rollBackAndForth = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0.25f), new Keyframe(2, 0));
 
-        towerShape<Plug>(tower.transform, "Plug", new Vector3(-3, 1.6f - 0.5f, 3.83f), Vector3.one, new TriangularPrismMesh(),
+        towerShape<Plug>(tower.transform, "Plug", new Vector3(-3, 1, 3.83f), Vector3.one, new TriangularPrismMesh(),
             new ShapeConfig { id = "PLUG", name = "Plug", T = 1, C = 3, S = 1 });
 
         towerShape<Skylight>(tower.transform, "Skylight", new Vector3(-0.5f, 8, 3), Vector3.one, new DiamondMesh(),

@@ -40,10 +40,10 @@ public class IpsoMovement : MonoBehaviour {
         // controller.
         ipsoMeshes.transform.localPosition = new Vector3(ipsoMeshes.transform.localPosition.x,floatCurve.Evaluate((Time.time*floatSpeed)%floatCurve.length),ipsoMeshes.transform.localPosition.z);
         
-        // Quadrants are 64 units wide and shifted by 32; the int cast rounds toward zero, so x
-        // from -32 up to 96 all give index 0.
-        if ((int)((transform.position.x - 32) / 64) != currentQuadrantCoords.Item1 || (int)((transform.position.z - 32) / 64) != currentQuadrantCoords.Item2) {
-            currentQuadrantCoords = ((int)((transform.position.x - 32) / 64), (int)((transform.position.z - 32) / 64));
+        // Quadrants are 64 units wide and centred on multiples of 64, so x from -32 up to 32
+        // gives index 0.
+        if (Mathf.FloorToInt((transform.position.x + 32) / 64) != currentQuadrantCoords.Item1 || Mathf.FloorToInt((transform.position.z + 32) / 64) != currentQuadrantCoords.Item2) {
+            currentQuadrantCoords = (Mathf.FloorToInt((transform.position.x + 32) / 64), Mathf.FloorToInt((transform.position.z + 32) / 64));
             Debug.Log("Checking: Quadrant [" + currentQuadrantCoords.Item1 + "," + currentQuadrantCoords.Item2 + "]");
             // Looks the quadrant up by its object name, so names must match this format exactly.
             GameObject newQuadrant = GameObject.Find("Quadrant [" + currentQuadrantCoords.Item1 + "," + currentQuadrantCoords.Item2 + "]");

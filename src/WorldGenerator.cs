@@ -165,10 +165,9 @@ public class WorldGenerator : MonoBehaviour
 
     private Vector2 getQuadrantCoordAtLocation(Vector3 location)
     {
-        // The 32 offset and 64 step match quadrant centres spaced quadrantSize - 1 apart. The int
-        // cast truncates toward zero, so both -31 and 95 map to 0 and 1 respectively, while
-        // positions just below 32 fall into quadrant 0 rather than -1.
-        return new Vector2((int)((location.x - 32) / 64), (int)((location.z - 32) / 64));
+        // The 32 offset and 64 step match quadrant centres spaced quadrantSize - 1 apart, so -31
+        // and 95 map to 0 and 1, and -33 to -1.
+        return new Vector2(Mathf.FloorToInt((location.x + 32) / 64), Mathf.FloorToInt((location.z + 32) / 64));
     }
     private WorldVariableHolder worldVariables;
 
