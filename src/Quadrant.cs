@@ -247,8 +247,8 @@ public class Quadrant : MonoBehaviour
                 // 14.
                 toggleValue(shape.code);
                 changeLayers(13, 14);
-                // The coloured shapes are told 0 only if a T1C1S3 bucket still exists.
-                if (shape.code == "T1C1S2" && shapeDictionary.TryGetValue("T1C1S3", out var dic))
+                // Losing T1C1S2 tells the coloured shapes 0.
+                if (shape.code == "T1C1S2")
                 {
                     notifySpec("T1C1S3", 0);
                     notifySpec("T2C1S2", 0);

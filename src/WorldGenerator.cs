@@ -286,8 +286,8 @@ public class WorldGenerator : MonoBehaviour
                     quadrantsToDraw.Enqueue(newQuadrant);
                 }
 
-                Vector2 deadQuadPositionHorizontal = new Vector2(deadColumn, i + (int)ipsoLocation.y);
-                Vector2 deadQuadPositionVertical = new Vector2(i + (int)ipsoLocation.x, deadRow);
+                Vector2 deadQuadPositionHorizontal = new Vector2(deadColumn, i + (int)ipsoPastLocation.y);
+                Vector2 deadQuadPositionVertical = new Vector2(i + (int)ipsoPastLocation.x, deadRow);
                 if (quadrantDictionary.TryGetValue(deadQuadPositionHorizontal, out QuadrantManager quadrantHorizontalDead))
                 {
                     quadrantHorizontalDead.setVisible(false);
