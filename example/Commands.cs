@@ -11,7 +11,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One command a line: frames N, wait, key K, axis NAME V, mouse X Y, click, scroll D, button NAME,
-/// pointer down|up NAME X Y, tree [NAME]. Input takes effect in the next frames run.
+/// pointer down|up NAME X Y, tree [NAME]. Input takes effect in the next frames run. tree prints one
+/// object a line, indented by depth: name, active or inactive, layer, world position, local scale, world
+/// rotation (Euler degrees) and its components with what a person would see of them.
 /// </summary>
 public class Commands
 {
@@ -135,6 +137,7 @@ public class Commands
         line.Append(" layer ").Append(gameObject.layer);
         line.Append(" at ").Append(vector(gameObject.transform.position));
         line.Append(" scale ").Append(vector(gameObject.transform.localScale));
+        line.Append(" rotation ").Append(vector(gameObject.transform.eulerAngles));
         foreach (Component component in gameObject.GetComponents<Component>())
         {
             if (!(component is Transform))

@@ -92,7 +92,7 @@ public static class Scenes
 
         Grabber grabber = towerShape<Grabber>(tower.transform, "Grabber", new Vector3(2, 1, 3.83f), Vector3.one, new CubeMesh(),
             new ShapeConfig { id = "GRABBER", name = "Grabber", T = 2, C = 2, S = 1 });
-        grabber.rollBackAndForth = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0.25f), new Keyframe(2, 0));
+        grabber.rollBackAndForth = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0.1f), new Keyframe(2, 0), new Keyframe(3, -0.1f), new Keyframe(4, 0));
 
         towerShape<Plug>(tower.transform, "Plug", new Vector3(-3, 1, 3.83f), Vector3.one, new TriangularPrismMesh(),
             new ShapeConfig { id = "PLUG", name = "Plug", T = 1, C = 3, S = 1 });

@@ -75,6 +75,8 @@ public class Inventory : MonoBehaviour {
         shapeScaleLocations = new Dictionary<float, Shape>();
 
         orderedShapeCirclePoints = new List<(float, Shape)>();
+        // setLocation lowers every shape back onto the ring, so the old focus is raised again.
+        focusedShape = null;
 
         for (int i = 0; i < inventoryShapes.Count; i++) {
             setLocation(inventoryShapes[i], i + 1);
