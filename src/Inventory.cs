@@ -255,14 +255,9 @@ public class Inventory : MonoBehaviour {
                         if (quadrant.adoptShape(focusedShape, quadrant.transform.InverseTransformPoint(hitPoint))) {
                             // Kept because removeShape clears focusedShape.
                             var tempShape = focusedShape;
+                            // removeShape also focuses the shape the ring turns to.
                             removeShape(focusedShape);
-                            focusedShape = null;
                             tempShape.setMode((int)Quadrant.QuadrantModes.waiting);
-                            if (inventoryShapes.Count > 0) {
-                                // removed=true skips lowering, since the placed shape is no longer
-                                // the ring's.
-                                setFocusedShape(inventoryShapes[0], true);
-                            }
                             placementMode = false;
                             Debug.Log(placementMode);
                         }
