@@ -214,13 +214,20 @@ public class WorldSightJobTests : IClassFixture<BuiltWorld>
     [Fact]
     public void Shape_behaviours_mad_shaps_colour_bubbles_probes_rolling_grabber_and_skylight()
     {
-        GameObject quadrant = Play.find("Quadrant [-6,4]");
-        Assert.Contains("Hive Stirrer", Play.childNames("Quadrant [-6,4]"));
-        GameObject hive = Play.child(quadrant, "Hive");
-        Assert.True(Play.child(hive, "Mad Shap Spawner").GetComponent<ParticleSystem>().isPlaying);
-        Assert.False(Play.child(hive, "Happy Shap Spawner").GetComponent<ParticleSystem>().isPlaying);
+        // Spawned shapes get a random tilt, so one next to another may spawn in one run and not the
+        // next: the quadrants are picked by what they hold.
+        List<GameObject> quadrants = EngineHost.AllObjects.Where(o => o.GetComponent<Quadrant>() != null).ToList();
+        HashSet<bool> stirredHives = new HashSet<bool>();
+        foreach (GameObject hive in quadrants.Select(q => Play.child(q, "Hive")).Where(h => h != null))
+        {
+            bool stirred = Play.child(hive.transform.parent.gameObject, "Hive Stirrer") != null;
+            Assert.Equal(stirred, Play.child(hive, "Mad Shap Spawner").GetComponent<ParticleSystem>().isPlaying);
+            Assert.Equal(!stirred, Play.child(hive, "Happy Shap Spawner").GetComponent<ParticleSystem>().isPlaying);
+            stirredHives.Add(stirred);
+        }
+        Assert.Equal(2, stirredHives.Count);
+        GameObject quadrant = quadrants.First(q => Play.child(q, "Mirror") != null && Play.children(q).Any(c => c.GetComponent<Spec>() != null));
         List<GameObject> specs = Play.children(quadrant).Where(c => c.GetComponent<Spec>() != null).ToList();
-        Assert.NotEmpty(specs);
         foreach (GameObject spec in specs)
         {
             GameObject bubble = Play.child(spec, "postPE");

@@ -17,7 +17,6 @@ namespace UnityEngine
         public int GetInstanceID() => id;
 
         public static void Destroy(Object obj) { if ((object)obj != null) EngineHost.queueDestroy(obj); }
-        public static void Destroy(Object obj, float t) => Destroy(obj);
         public static void DestroyImmediate(Object obj) { if ((object)obj != null) EngineHost.destroyNow(obj, true); }
 
         /// <summary>Called once when the object is really destroyed.</summary>
@@ -51,10 +50,8 @@ namespace UnityEngine
         protected internal virtual void onAdded() { }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -194,13 +191,8 @@ namespace UnityEngine
             get => norm360(localRotation.eulerAngles);
             set => localRotation = Quaternion.Euler(value.x, value.y, value.z);
         }
-        public Vector3 eulerAngles
-        {
-            get => norm360(rotation.eulerAngles);
-            set => rotation = Quaternion.Euler(value.x, value.y, value.z);
-        }
+        public Vector3 eulerAngles => norm360(rotation.eulerAngles);
         public Vector3 right => rotation * new Vector3(1, 0, 0);
-        public Vector3 up => rotation * new Vector3(0, 1, 0);
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -228,11 +220,7 @@ namespace UnityEngine
             Vector3 local = parentT == null ? p : parentT.InverseTransformPoint(p);
             return div(Quaternion.Inverse(localRotation) * (local - localPosition), localScale);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public Transform Find(string n)
         {
             Transform t = this;
@@ -252,14 +240,11 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; } = 1f / 60f;
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message?.ToString());
-        public static void LogWarning(object message) => Console.WriteLine(message?.ToString());
-        public static void LogError(object message) => Console.WriteLine(message?.ToString());
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -268,8 +253,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -40,7 +40,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             objectsDirty = behavioursDirty = false;
             Time.time = 0;
-            Time.frameCount = 0;
             Input.reset();
             Cursor.lockState = CursorLockMode.None;
             context = new MainThreadContext();
@@ -65,7 +64,6 @@ namespace UnityEngine
             for (int i = 0; i < pendingDestroy.Count; i++) destroyNow(pendingDestroy[i], true);
             pendingDestroy.Clear();
             Time.time += Time.deltaTime;
-            Time.frameCount++;
         }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }

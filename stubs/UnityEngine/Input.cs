@@ -6,13 +6,11 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        Mouse0 = 323, Mouse1, Mouse2
+        LeftShift = 304,
+        Mouse0 = 323
     }
 
     public static class Input
@@ -64,22 +62,17 @@ namespace UnityEngine
             throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
-        public static bool GetKey(KeyCode key) => down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => GetKey(parse(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(parse(name));
         public static bool GetKeyUp(string name) => GetKeyUp(parse(name));
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked ? centre : hostMouse;
         public static Vector2 mouseScrollDelta => scroll;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -95,7 +88,6 @@ namespace UnityEngine
     public static class GUI
     {
         public static void Box(Rect position, string text) { }
-        public static void Label(Rect position, string text) { }
     }
 
     public sealed class Event

@@ -7,7 +7,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
@@ -24,8 +23,8 @@ namespace UnityEngine
         /// <summary>Hit along the ray within maxDistance, tested in the collider's local space (the ray parameter is the same there, the map being affine).</summary>
         internal abstract bool raycast(Ray ray, float maxDistance, out RaycastHit hit);
 
-        internal RaycastHit makeHit(Ray ray, float t, Vector3 normal) =>
-            new RaycastHit { point = ray.GetPoint(t), distance = t, normal = normal.normalized, collider = this };
+        internal RaycastHit makeHit(Ray ray, float t) =>
+            new RaycastHit { point = ray.GetPoint(t), distance = t, collider = this };
 
         internal void localRay(Ray ray, out Vector3 origin, out Vector3 dir)
         {
@@ -33,10 +32,10 @@ namespace UnityEngine
             dir = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
         }
 
-        // Slab test of a ray against an axis-aligned box; tEnter is where the ray enters, axis the face crossed.
-        internal static bool slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float tEnter, out int axis)
+        // Slab test of a ray against an axis-aligned box; tEnter is where the ray enters.
+        internal static bool slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float tEnter)
         {
-            tEnter = float.NegativeInfinity; axis = 0;
+            tEnter = float.NegativeInfinity;
             float tExit = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
@@ -45,7 +44,7 @@ namespace UnityEngine
                 if (Math.Abs(di) < 1e-12f) { if (oi < lo || oi > hi) return false; continue; }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
                 if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                if (t1 > tEnter) { tEnter = t1; axis = i; }
+                if (t1 > tEnter) tEnter = t1;
                 if (t2 < tExit) tExit = t2;
                 if (tEnter > tExit) return false;
             }
@@ -73,9 +72,8 @@ namespace UnityEngine
             localRay(ray, out Vector3 o, out Vector3 d);
             Vector3 half = size * 0.5f;
             // A ray starting inside the box does not hit it, as in the engine.
-            if (!slab(o, d, center - half, center + half, out float t, out int axis) || t < 0 || t > maxDistance) return false;
-            Vector3 n = axis == 0 ? new Vector3(-Math.Sign(d.x), 0, 0) : axis == 1 ? new Vector3(0, -Math.Sign(d.y), 0) : new Vector3(0, 0, -Math.Sign(d.z));
-            hit = makeHit(ray, t, transform.TransformDirection(n));
+            if (!slab(o, d, center - half, center + half, out float t) || t < 0 || t > maxDistance) return false;
+            hit = makeHit(ray, t);
             return true;
         }
     }
@@ -107,7 +105,7 @@ namespace UnityEngine
             Mesh m = usedMesh();
             if (m == null) return false;
             Bounds b = bounds;
-            if (!slab(ray.origin, ray.direction, b.min, b.max, out _, out _)) return false;
+            if (!slab(ray.origin, ray.direction, b.min, b.max, out _)) return false;
             localRay(ray, out Vector3 o, out Vector3 d);
             Vector3[] v = m.verts;
             int[] tri = m.tris;
@@ -130,10 +128,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best) { best = t; found = i; }
             }
             if (found < 0) return false;
-            Vector3 wa = transform.TransformPoint(v[tri[found]]);
-            Vector3 n = Vector3.Cross(transform.TransformPoint(v[tri[found + 1]]) - wa, transform.TransformPoint(v[tri[found + 2]]) - wa);
-            if (Vector3.Dot(n, ray.direction) > 0) n = -n;
-            hit = makeHit(ray, best, n);
+            hit = makeHit(ray, best);
             return true;
         }
     }
@@ -142,7 +137,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         /// <summary>Enabled colliders on active objects whose layer is in the mask.</summary>
         internal static IEnumerable<Collider> colliders(int layerMask)
@@ -167,12 +161,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             raycast(ray, out hitInfo, maxDistance, layerMask, null);
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            raycast(ray, out _, maxDistance, layerMask, null);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, null);
-
         /// <summary>True when the box (its rotated corners' axis-aligned box) overlaps the world bounds of a collider in the mask.</summary>
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = DefaultRaycastLayers)
         {
@@ -192,15 +180,11 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     /// <summary>Moves its transform; a downward move stops on the first collider below (not its own object's or its children's).</summary>
     public class CharacterController : Component
     {
-        public bool enabled { get; set; } = true;
-        public float height { get; set; } = 2f;
-        public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; }
         public float stepOffset { get; set; } = 0.3f;
         public bool isGrounded { get; private set; }
 

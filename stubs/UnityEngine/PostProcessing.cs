@@ -11,8 +11,6 @@ namespace UnityEngine.Rendering.PostProcessing
 
         public bool isGlobal { get; set; }
         public float blendDistance { get; set; }
-        public float weight { get; set; } = 1f;
-        public float priority { get; set; }
         public PostProcessProfile sharedProfile { get; set; }
         /// <summary>The profile set on this volume, else the shared one.</summary>
         public PostProcessProfile profile { get => instance != null ? instance : sharedProfile; set => instance = value; }

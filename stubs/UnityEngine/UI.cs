@@ -9,7 +9,6 @@ namespace UnityEngine
     public class RectTransform : Component
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get; set; }
         /// <summary>Local rectangle around the pivot (the centre).</summary>
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         /// <summary>Calls the listeners present when it starts, so a listener may change the list.</summary>
         public void Invoke() { foreach (var call in calls.ToArray()) call(); }
@@ -49,10 +47,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(object eventSystem = null) { }
         public Vector2 position { get; set; }
-        public InputButton button { get; set; }
     }
 }
 
