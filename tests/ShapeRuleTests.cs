@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,16 +25,6 @@ public class ShapeRuleTests
         (15, 0, 0, "T1C1S1"), (16, 0, 0, "T2C1S1"), (25, 0, 0, "T2C1S1"), (26, 0, 0, "T3C1S1"), (30, 0, 0, "T3C1S1"), (31, 0, 0, null),
     };
 
-    static string logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter captured = new StringWriter();
-        Console.SetOut(captured);
-        try { action(); }
-        finally { Console.SetOut(console); }
-        return captured.ToString();
-    }
-
     [Fact]
     public void ChooseShape_size_colour_and_type_bands_end_at_their_edges()
     {
@@ -54,21 +43,21 @@ public class ShapeRuleTests
         EngineHost.NewScene();
         Scenes.oldlog();
         // Start lists the shapes and fills the equivalent values that sizeCheck reads.
-        logged(() => EngineHost.RunFrame());
+        Play.console(() => EngineHost.RunFrame());
         Log log = GameObject.Find("Log").GetComponent<Log>();
         ShapeConfig[] shapes = JsonHelper.FromJson<ShapeConfig>(Resources.Load<TextAsset>("JSONs/ShapeData all").text);
 
         foreach (IEnumerable<ShapeConfig> order in new[] { shapes, shapes.Reverse(), shapes.OrderBy(s => s.id) })
         {
             List<valueShape> sizeMaxList = new List<valueShape>();
-            logged(() => { foreach (ShapeConfig shape in order) log.sizeCheck(shape, sizeMaxList); });
+            Play.console(() => { foreach (ShapeConfig shape in order) log.sizeCheck(shape, sizeMaxList); });
 
             Assert.Equal(new[] { 16, 21, 22 }, sizeMaxList.Select(n => n.value));
             Assert.Equal(new[] { 21, 29 }, sizeMaxList[0].list.Select(n => n.value));
             Assert.Equal(new[] { 16, 26, 31 }, sizeMaxList[0].list[0].list.Select(n => n.value));
             foreach (var band in bands)
             {
-                string found = logged(() => log.findShape(band.t, band.c, band.s, sizeMaxList));
+                string found = Play.console(() => log.findShape(band.t, band.c, band.s, sizeMaxList));
                 Assert.StartsWith(band.id == null ? "No Shape" : "Shape: " + band.id + Environment.NewLine, found);
             }
         }

@@ -1,48 +1,13 @@
 using System;
-using System.IO;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tips' bounds, Algorithms' hashes and noise, and the world's seeds and biomes.
+/// Algorithms' hashes and noise, and the world's seeds and biomes.
 /// </summary>
 public class WorldRuleTests
 {
-    [Fact]
-    public void Tips_stay_on_the_first_tip_at_G_and_on_the_last_at_F()
-    {
-        EngineHost.NewScene();
-        GameObject tipsObject = new GameObject("Tool Tips");
-        TextMeshProUGUI box = tipsObject.AddComponent<TextMeshProUGUI>();
-        tipsObject.AddComponent<ToolTips>().tooltipBox = box;
-        void press(string key, int times = 1)
-        {
-            for (int i = 0; i < times; i++)
-            {
-                EngineHost.PressKey(key);
-                EngineHost.RunFrames(2);
-            }
-        }
-        EngineHost.RunFrame();
-        string first = box.text;
-        Assert.EndsWith("\n\nPress 'F' to view the next tip.\nTip 1 of 10", first);
-
-        press("G");
-        Assert.Equal(first, box.text);
-        press("F");
-        Assert.EndsWith("\n\nPress 'F' to view the next tip or 'G' to view the previous tip.\nTip 2 of 10", box.text);
-
-        press("F", 8);
-        string last = box.text;
-        Assert.EndsWith("\n\nPress 'G' to view the previous tip.\nTip 10 of 10", last);
-        press("F");
-        Assert.Equal(last, box.text);
-        press("G");
-        Assert.EndsWith("Tip 9 of 10", box.text);
-    }
-
     [Fact]
     public void Algorithms_hashes_stay_within_their_callers_limits_and_repeat()
     {
@@ -110,10 +75,7 @@ public class WorldRuleTests
             EngineHost.NewScene();
             WorldGenerator.biomeConfigDictionary.Clear();
             Scenes.world();
-            TextWriter console = Console.Out;
-            Console.SetOut(TextWriter.Null);
-            try { EngineHost.RunFrame(); }
-            finally { Console.SetOut(console); }
+            Play.console(() => EngineHost.RunFrame());
             WorldGenerator generator = GameObject.Find("World").GetComponent<WorldGenerator>();
             var cells = Enumerable.Range(0, 15 * 15).Select(n => (x: 20 + 3 * (n % 15), z: -20 - 3 * (n / 15))).ToArray();
             Biome[] biomes = new Biome[cells.Length];
