@@ -193,8 +193,7 @@ public class Commands
         }
         else if (component is PostProcessVolume volume)
         {
-            PostProcessProfile profile = volume.profile != null ? volume.profile : volume.sharedProfile;
-            text += " profile " + (profile != null ? profile.name : "none");
+            text += " profile " + (volume.profile != null ? volume.profile.name : "none");
         }
         return text;
     }

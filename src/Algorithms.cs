@@ -12,13 +12,7 @@ public static class Algorithms
     /// </summary>
     public static int[] spookyHashV2(int i, int j, int quadX, int quadZ, string seed)
     {
-        Hash128 cellHash = new Hash128();
-        cellHash.Append(seed);
-        cellHash.Append(quadX);
-        cellHash.Append(quadZ);
-        cellHash.Append(i);
-        cellHash.Append(j);
-        return hexValues(cellHash.ToString(), 3, 2);
+        return hexValues(hashOf(seed, quadX, quadZ, i, j), 3, 2);
     }
 
     /// <summary>
@@ -26,11 +20,7 @@ public static class Algorithms
     /// </summary>
     public static int[] spookyHashV2Biome(int quadX, int quadZ, string seed)
     {
-        Hash128 biomeScore = new Hash128();
-        biomeScore.Append(seed);
-        biomeScore.Append(quadX);
-        biomeScore.Append(quadZ);
-        return hexValues(biomeScore.ToString(), 3, 2);
+        return hexValues(hashOf(seed, quadX, quadZ), 3, 2);
     }
 
     /// <summary>
@@ -42,15 +32,23 @@ public static class Algorithms
         int[] values = new int[valuesPerBiome];
         for (int v = 0; v < valuesPerBiome; v++)
         {
-            Hash128 biomeScore = new Hash128();
-            biomeScore.Append(seed);
-            biomeScore.Append(quadX);
-            biomeScore.Append(quadZ);
-            biomeScore.Append(biome);
-            biomeScore.Append(v);
-            values[v] = hexValues(biomeScore.ToString(), 1, numberSize)[0];
+            values[v] = hexValues(hashOf(seed, quadX, quadZ, biome, v), 1, numberSize)[0];
         }
         return values;
+    }
+
+    /// <summary>
+    /// Hex digits of a Hash128 over the seed, then each value in order.
+    /// </summary>
+    private static string hashOf(string seed, params int[] values)
+    {
+        Hash128 hash = new Hash128();
+        hash.Append(seed);
+        foreach (int value in values)
+        {
+            hash.Append(value);
+        }
+        return hash.ToString();
     }
 
     private static int[] hexValues(string hex, int count, int digits)

@@ -172,8 +172,6 @@ namespace UnityEngine
 
         static float div(float a, float b) => b == 0 ? 0 : a / b;
         static Vector3 div(Vector3 a, Vector3 b) => new Vector3(div(a.x, b.x), div(a.y, b.y), div(a.z, b.z));
-        static float norm360(float a) { a %= 360f; return a < 0 ? a + 360f : a; }
-        static Vector3 norm360(Vector3 e) => new Vector3(norm360(e.x), norm360(e.y), norm360(e.z));
 
         public Vector3 position
         {
@@ -188,10 +186,10 @@ namespace UnityEngine
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
         public Vector3 localEulerAngles
         {
-            get => norm360(localRotation.eulerAngles);
+            get => localRotation.eulerAngles;
             set => localRotation = Quaternion.Euler(value.x, value.y, value.z);
         }
-        public Vector3 eulerAngles => norm360(rotation.eulerAngles);
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 right => rotation * new Vector3(1, 0, 0);
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
 

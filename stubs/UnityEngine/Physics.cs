@@ -89,14 +89,7 @@ namespace UnityEngine
             return f != null ? f.sharedMesh : null;
         }
 
-        public override Bounds bounds
-        {
-            get
-            {
-                Mesh m = usedMesh();
-                return m == null ? new Bounds(transform.position, Vector3.zero) : Renderer.worldBounds(transform, m.bounds.center, m.bounds.extents);
-            }
-        }
+        public override Bounds bounds => Renderer.worldBounds(transform, usedMesh());
 
         /// <summary>Nearest two-sided triangle hit (Möller–Trumbore).</summary>
         internal override bool raycast(Ray ray, float maxDistance, out RaycastHit hit)

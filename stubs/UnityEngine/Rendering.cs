@@ -71,11 +71,12 @@ namespace UnityEngine
             get
             {
                 MeshFilter f = GetComponent<MeshFilter>();
-                Mesh m = f != null ? f.sharedMesh : null;
-                if (m == null) return new Bounds(transform.position, Vector3.zero);
-                return worldBounds(transform, m.bounds.center, m.bounds.extents);
+                return worldBounds(transform, f != null ? f.sharedMesh : null);
             }
         }
+
+        internal static Bounds worldBounds(Transform t, Mesh m) =>
+            m == null ? new Bounds(t.position, Vector3.zero) : worldBounds(t, m.bounds.center, m.bounds.extents);
 
         internal static Bounds worldBounds(Transform t, Vector3 center, Vector3 extents)
         {
