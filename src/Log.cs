@@ -574,6 +574,7 @@ public class Log : MonoBehaviour
         {
             Debug.Log("Adding " + shapeConfig.id);
             Shape shape = createParticularShape<Spec>(shapeConfig.id);
+            shape.mode = 2;
 
             shape.transform.localPosition = labShapeSpawn;
 
@@ -673,6 +674,7 @@ public class Log : MonoBehaviour
     public void listHive(ShapeConfig shapeConfig)
     {
         Shape shape = createParticularShape<Hive>(shapeConfig.id + " - Hive");
+        shape.mode = 1;
         ((UnityEngine.Component)shape).gameObject.layer = 5;
         setUpContainer(shapeConfig, new Vector3(0, 0, -50), new Vector3(1, 1, 1), shape);
 
@@ -686,6 +688,7 @@ public class Log : MonoBehaviour
     public void listSpec(ShapeConfig shapeConfig)
     {
         Shape shape = createParticularShape<Spec>(shapeConfig.id + " - Spec");
+        shape.mode = 1;
         ((UnityEngine.Component)shape).gameObject.layer = 5;
         setUpContainer(shapeConfig, new Vector3(0, 0, -50), new Vector3(1, 1, 1), shape);
 
