@@ -236,7 +236,7 @@ public static class Scenes
         NoiseMapDisplayer displayer = preview.AddComponent<NoiseMapDisplayer>();
         displayer.meshFilter = preview.AddComponent<MeshFilter>();
         displayer.meshRenderer = preview.AddComponent<MeshRenderer>();
-        displayer.textureRender = displayer.meshRenderer;
+        displayer.textureRender = new GameObject("Noise Texture").AddComponent<MeshRenderer>();
 
         WorldGenerator values = new WorldGenerator();
         int size = values.quadrantSize;

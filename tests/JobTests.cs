@@ -167,9 +167,13 @@ public class JobTests
         Assert.Equal(new[] { "Shape: T3C1S1", "Shape: Blue Spec", "Shape: T1C3S1", "Shape: Hive Stirrer", "No Shape", "Shape: T2C1S2", "Shape: Green Spec",
             "Shape: T3C2S2", "Shape: Hive", "No Shape", "No Shape", "Shape: T1C1S1", "Shape: Basic Pyramid" }, lines);
 
-        Play.run("button T1C3S1 Container", "button Add Shape", "button T3C2S2 Container", "button Add Shape", "frames 1");
+        log += Play.console(() => Play.run("button T1C3S1 Container", "button Add Shape", "button Check Log", "button T3C2S2 Container", "button Add Shape",
+            "button T1C1S3 Container", "button Add Shape", "frames 1"));
+        Assert.DoesNotContain("Interaction true", log);
         Assert.Equal(new[] { "T1C3S1", "T3C2S2" }, Play.childNames("Lab Quad"));
-        Assert.Contains("Interaction true", Play.console(() => Play.run("button T1C3S1 Container", "button Check Log", "frames 2")));
+        string checkedLog = Play.console(() => Play.run("button T1C3S1 Container", "button Check Log", "frames 2"));
+        Assert.Contains("Interaction true", checkedLog);
+        Assert.DoesNotContain("Exception", log + checkedLog);
 
         Play.run("button T1C3S1 Container", "frames 2");
         Assert.Equal("T1C3S1 - Hive Stirrer", Play.text("Selected Shape Title"));
@@ -215,14 +219,17 @@ public class JobTests
     public void Noise_preview_draws_the_grey_noise_texture_and_its_terrain_mesh()
     {
         Play.scene("noise");
-        GameObject preview = Play.find("Noise Map");
-        Assert.Equal(new Vector3(65, 1, 65), preview.transform.localScale);
-        Texture2D texture = (Texture2D)preview.GetComponent<Renderer>().sharedMaterial.mainTexture;
+        GameObject plane = Play.find("Noise Texture");
+        Assert.Equal(new Vector3(65, 1, 65), plane.transform.localScale);
+        Texture2D texture = (Texture2D)plane.GetComponent<Renderer>().sharedMaterial.mainTexture;
         Assert.Equal((65, 65), (texture.width, texture.height));
         Color[] pixels = texture.GetPixels();
         Assert.All(pixels, p => Assert.True(p.r == p.g && p.g == p.b));
         Assert.True(pixels.Select(p => p.r).Distinct().Count() > 100);
 
+        GameObject preview = Play.find("Noise Map");
+        Assert.Equal(Vector3.one, preview.transform.localScale);
+        Assert.Same(texture, preview.GetComponent<Renderer>().sharedMaterial.mainTexture);
         Mesh mesh = preview.GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal(4225, mesh.vertexCount);
         Vector3[] vertices = mesh.vertices;
