@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Square base with a pyramid on top; the lower apex at -0.5, -1, -0.5 sits offset from the base
-/// centre.
+/// Square base with a pyramid on top and one below; both apexes sit over the base centre.
 /// </summary>
 public class DiamondMesh : ShapeMesh
 {
@@ -16,16 +15,15 @@ public class DiamondMesh : ShapeMesh
             scalar * new Vector3(1, 0, 1), scalar * new Vector3(0, 0, 1), scalar * new Vector3(0.5f, 1, 0.5f),
             scalar * new Vector3(1, 0, 1), scalar * new Vector3(1, 0, 0), scalar * new Vector3(0.5f, 1, 0.5f),
             // lower faces
-            scalar * new Vector3(0, 0, 0), scalar * new Vector3(0, 0, 1), scalar * new Vector3(-0.5f, -1, -0.5f),
-            scalar * new Vector3(0, 0, 0), scalar * new Vector3(1, 0, 0), scalar * new Vector3(-0.5f, -1, -0.5f),
-            scalar * new Vector3(1, 0, 1), scalar * new Vector3(0, 0, 1), scalar * new Vector3(-0.5f, -1, -0.5f),
-            scalar * new Vector3(1, 0, 1), scalar * new Vector3(1, 0, 0), scalar * new Vector3(-0.5f, -1, -0.5f)
+            scalar * new Vector3(0, 0, 0), scalar * new Vector3(0, 0, 1), scalar * new Vector3(0.5f, -1, 0.5f),
+            scalar * new Vector3(0, 0, 0), scalar * new Vector3(1, 0, 0), scalar * new Vector3(0.5f, -1, 0.5f),
+            scalar * new Vector3(1, 0, 1), scalar * new Vector3(0, 0, 1), scalar * new Vector3(0.5f, -1, 0.5f),
+            scalar * new Vector3(1, 0, 1), scalar * new Vector3(1, 0, 0), scalar * new Vector3(0.5f, -1, 0.5f)
         };
     }
 
     /// <summary>
-    /// Index 27 is one past the 27 vertices (0 to 26), so this list does not match the vertex array
-    /// as it stands.
+    /// Indices 0 to 27 match the 28 vertices of verticeCreator.
     /// </summary>
     public int[] triangleCreator() {
         return new int[] {

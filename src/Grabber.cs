@@ -32,15 +32,15 @@ public class Grabber : Shape
     {
         if (mode==0)
         {
-            // Time is wrapped by the curve's key count (AnimationCurve.length), not its duration;
-            // the curve output times rollDistance gives the x offset.
-            float offset = rollBackAndForth.Evaluate((Time.time * rollSpeed) % (rollBackAndForth.length)) * rollDistance;
+            // Time is wrapped by the curve's last key time, so the roll loops; the curve output
+            // times rollDistance gives the x offset.
+            float offset = rollBackAndForth.Evaluate((Time.time * rollSpeed) % (rollBackAndForth.keys[rollBackAndForth.length - 1].time)) * rollDistance;
 
             transform.localPosition = new Vector3(originalPosition.x + offset, transform.localPosition.y, transform.localPosition.z);
 
             // Same curve sample as the offset, so spin and travel stay in step; a value of 1 gives
             // -180 degrees on z.
-            float rotation = rollBackAndForth.Evaluate((Time.time * rollSpeed) % (rollBackAndForth.length)) * rotateAmount;
+            float rotation = rollBackAndForth.Evaluate((Time.time * rollSpeed) % (rollBackAndForth.keys[rollBackAndForth.length - 1].time)) * rotateAmount;
 
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, transform.localEulerAngles.y, (originalRotation.z - rotation));
         }

@@ -271,7 +271,7 @@ public class Inventory : MonoBehaviour {
         }
         else {
             if (combineMode) {
-                if (Input.GetKeyUp("e")) {
+                if (Input.GetKeyUp("e") && focusedShape != null) {
                     // Covers a piece taken out with "q" while the mirror is focused or the
                     // reverse; the third argument also takes the focused shape out of the ring.
                     if (combineShape.code == "IPSOMIRROR" &&

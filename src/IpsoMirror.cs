@@ -116,8 +116,8 @@ public class IpsoMirror : Shape
         if (mode==0)
         {
             transform.localScale = new Vector3(4.0f, 5.0f, 1.0f);
-            // reflector only exists once valueSetup has built it, so initialise must run in mode 0
-            // before Start.
+            // reflector is only set once valueSetup has set up the probe, so initialise must run in
+            // mode 0 before Start.
             reflector.SetActive(false);
             reflector.SetActive(true);
         }
@@ -184,14 +184,12 @@ public class IpsoMirror : Shape
 
     public void setMirrorMode(ReflectionProbeTimeSlicingMode mirrorMode)
     {
-        // Reads a ReflectionProbe on this object, while setUpReflections puts its probe on the
-        // child reflector.
-        GetComponent<ReflectionProbe>().timeSlicingMode = mirrorMode;
+        reflectionProbe.timeSlicingMode = mirrorMode;
     }
 
     /// <summary>
     /// A probe already assigned in the inspector is reconfigured as is; only a missing one gets a
-    /// child reflector.
+    /// child reflector. Either way the probe's object is the reflector that Start turns off and on.
     /// </summary>
     private void setUpReflections(bool active=false)
     {
@@ -202,6 +200,7 @@ public class IpsoMirror : Shape
             this.reflector.transform.localPosition = new Vector3(1.0f, 0.5f, 1.0f);
             this.reflectionProbe = this.reflector.AddComponent<ReflectionProbe>();
         }
+        this.reflector = this.reflectionProbe.gameObject;
 
 
         this.reflectionProbe.realtimeTexture = null;

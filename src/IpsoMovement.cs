@@ -36,9 +36,9 @@ public class IpsoMovement : MonoBehaviour {
             velocity = Vector3.zero;
         }
         
-        // Wrapped by the curve's length so the bob loops; this moves only the meshes, not the
+        // Wrapped by the curve's last key time so the bob loops; this moves only the meshes, not the
         // controller.
-        ipsoMeshes.transform.localPosition = new Vector3(ipsoMeshes.transform.localPosition.x,floatCurve.Evaluate((Time.time*floatSpeed)%floatCurve.length),ipsoMeshes.transform.localPosition.z);
+        ipsoMeshes.transform.localPosition = new Vector3(ipsoMeshes.transform.localPosition.x,floatCurve.Evaluate((Time.time*floatSpeed)%floatCurve.keys[floatCurve.length - 1].time),ipsoMeshes.transform.localPosition.z);
         
         // Quadrants are 64 units wide and centred on multiples of 64, so x from -32 up to 32
         // gives index 0.

@@ -333,7 +333,7 @@ public class Log : MonoBehaviour
 
     /// <summary>
     /// Type leaves are never merged. Two shapes with the same size, colour and type each get a
-    /// leaf, and a new one goes after any equal value, since neither strict test holds for it.
+    /// leaf, and a new one goes after any equal value, since the strict < test fails on it.
     /// </summary>
     public void typeCheck(ShapeConfig logShape, List<valueShape> typeMaxList)
     {
@@ -344,7 +344,7 @@ public class Log : MonoBehaviour
         {
             // An equal trueType fails the < test, and that carries the scan past existing equal
             // entries.
-            if (trueType < typeMaxList[i].value && trueType > lastTypeMaxValue) //this shape should be inserted before this index
+            if (trueType < typeMaxList[i].value && trueType >= lastTypeMaxValue) //this shape should be inserted before this index
             {
                 valueShape shapeValueShape = new valueShape(trueType, null, logShape);
                 typeMaxList.Insert(i, shapeValueShape);
@@ -374,19 +374,23 @@ public class Log : MonoBehaviour
         Debug.Log("Interaction: " + interaction.interactors[0]);
 
         int proxVal = interaction.proximity;
-        // Only the first placed instance of the current shape is tested, and the lookup throws if
-        // the shape is not in this quadrant.
-        Bounds currentShapeBounds = allShapes[currentShape.id].ElementAt(0).Value;
+        // Only the first placed instance of the current shape is tested; a shape not in this
+        // quadrant has no interaction.
+        if (!allShapes.TryGetValue(currentShape.id, out Dictionary<Shape, Bounds> currentShapeDict))
+        {
+            return false;
+        }
+        Bounds currentShapeBounds = currentShapeDict.ElementAt(0).Value;
         Bounds currentBoundsPlusProxVal = new Bounds(currentShapeBounds.center, currentShapeBounds.size);
 
         //Critical Code
-        currentBoundsPlusProxVal.Expand(proxVal); 
+        // Expand grows the whole size, so twice the proximity grows each side by it.
+        currentBoundsPlusProxVal.Expand(proxVal * 2); 
 
         for (int i = 0; i < interaction.interactors.Length; i++)
         {
             Debug.Log("Trying: " + interaction.interactors[i]);
-            // ElementAt(i) throws when the quadrant holds fewer shape ids than the loop index.
-            Debug.Log("allShapes: " + allShapes.ElementAt(i).ToString());
+            Debug.Log("allShapes: " + allShapes.ElementAtOrDefault(i).ToString());
             if (allShapes.TryGetValue(interaction.interactors[i], out Dictionary<Shape, Bounds> potentialInteractors))
             {
                 Debug.Log("potentialInteractors: " + potentialInteractors.ToString());

@@ -103,20 +103,22 @@ public class LogCamera : MonoBehaviour, IPointerDownHandler, IEventSystemHandler
                     Debug.Log("Quadrant Hit: " + rayHit.point);
                     Debug.Log("Local for Quadrant: " + rayHit.collider.gameObject.transform.InverseTransformPoint(rayHit.point));
                     Vector3 newLocation = rayHit.collider.gameObject.transform.InverseTransformPoint(rayHit.point);
+                    // The shape's bounds live in the quadrant it stands under; it moves under the hit
+                    // quadrant, whose local space the new position is in.
+                    LogQuadrant shapeQuad = lastGameObject.GetComponentInParent<LogQuadrant>();
+                    lastGameObject.transform.parent = q.transform;
                     // Positions are floored to whole units in the quadrant's local space. For
                     // example, 3.7 becomes 3 and -0.2 becomes -1.
                     lastGameObject.transform.localPosition = new Vector3(Mathf.Floor(newLocation.x), lastGameObject.transform.localPosition.y, Mathf.Floor(newLocation.z));
 
                     Shape shape = lastGameObject.GetComponent<Shape>();
 
-                    // This throws if the shape's code has no entry in mainQuad, for example a Spec
-                    // shape, which is never registered there.
-                    Dictionary<Shape, Bounds> lastShapeDict = mainQuad.shapeDictionary[shape.code];
-                    
-                    if (lastShapeDict.TryGetValue(shape, out Bounds shapeBounds))
+                    // A shape with no bounds entry, such as one never registered, only moves.
+                    if (shapeQuad != null && shapeQuad.shapeDictionary.TryGetValue(shape.code, out Dictionary<Shape, Bounds> lastShapeDict)
+                        && lastShapeDict.TryGetValue(shape, out Bounds shapeBounds))
                     {
-                        // The bounds entry is moved with the shape: it is removed from the main
-                        // quad and added to the hit quadrant at the new centre. This keeps
+                        // The bounds entry is moved with the shape: it is removed from the quad
+                        // that held it and added to the hit quadrant at the new centre. This keeps
                         // proximity checks in step with the shape's position.
                         lastShapeDict.Remove(shape);
                         shapeBounds.center = lastGameObject.transform.localPosition;
@@ -125,7 +127,7 @@ public class LogCamera : MonoBehaviour, IPointerDownHandler, IEventSystemHandler
                         {
                             // Empty id buckets are removed, so TryGetValue in proximityCheck fails
                             // rather than finding no shapes.
-                            mainQuad.shapeDictionary.Remove(shape.code);
+                            shapeQuad.shapeDictionary.Remove(shape.code);
                         }
 
                         if (q.shapeDictionary.TryGetValue(shape.code, out Dictionary<Shape, Bounds> shapesInQuadrant))
@@ -142,9 +144,9 @@ public class LogCamera : MonoBehaviour, IPointerDownHandler, IEventSystemHandler
                 }
             } else if (this.cameraAngle == 1)
             {
-                // This writes normalised 0 to 1 viewport values straight into world position, with
-                // the old y moved into z.
-                lastGameObject.transform.position = new Vector3(normalisedClickLocation.x, normalisedClickLocation.y, lastGameObject.transform.position.y);
+                // The side view moves the shape in x and y to where the click ray starts, keeping
+                // its depth in z.
+                lastGameObject.transform.position = new Vector3(clickRay.origin.x, clickRay.origin.y, lastGameObject.transform.position.z);
             }
         }
     }

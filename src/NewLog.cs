@@ -251,14 +251,17 @@ public class NewLog : MonoBehaviour
     
     /// <summary>
     /// Same as showNotes_Basic but shows every interaction, logged or not, and first notifies the
-    /// first placed "T3C2S2" shape; throws if none is in the quad.
+    /// first placed "T3C2S2" shape, if one is in the quad.
     /// </summary>
     public void showNotes_Basic2(ShapeConfig shapeConfig)
     {
-        KeyValuePair<Shape, Bounds> kvp = mainQuad.GetComponent<LogQuadrant>().shapeDictionary["T3C2S2"].First();
-        Shape theKey = kvp.Key;
-        
-        theKey.notify(1);
+        if (mainQuad.GetComponent<LogQuadrant>().shapeDictionary.TryGetValue("T3C2S2", out Dictionary<Shape, Bounds> hives))
+        {
+            KeyValuePair<Shape, Bounds> kvp = hives.First();
+            Shape theKey = kvp.Key;
+
+            theKey.notify(1);
+        }
 
         addShape.onClick.RemoveAllListeners();
         logDelegate labAdder = shapeAddFunctions[shapeConfig.addShapeToLabFunction];
@@ -405,7 +408,7 @@ public class NewLog : MonoBehaviour
     
     /// <summary>
     /// True only when every interactor id has at least one placed shape whose bounds touch the
-    /// current shape's bounds grown by the proximity value.
+    /// current shape's bounds grown on each side by the proximity value.
     /// </summary>
     public bool check_Proximity(ShapeConfig currentShape, Interaction interaction, LogQuadrant quadrant)
     {
@@ -421,13 +424,13 @@ public class NewLog : MonoBehaviour
             Bounds currentBoundsPlusProxVal = new Bounds(currentShapeBounds.center, currentShapeBounds.size);
             //BigO(n^2) here
 
-            currentBoundsPlusProxVal.Expand(proximityVal);
+            // Expand grows the whole size, so twice the proximity grows each side by it.
+            currentBoundsPlusProxVal.Expand(proximityVal * 2);
 
             for (int i = 0; i < interaction.interactors.Length; i++)
             {
                 Debug.Log("Trying: " + interaction.interactors[i]);
-                // ElementAt(i) throws when there are fewer shape ids in the quad than interactors.
-                Debug.Log("allShapes: " + allShapes.ElementAt(i).ToString());
+                Debug.Log("allShapes: " + allShapes.ElementAtOrDefault(i).ToString());
                 //Need to see if this contains a shape that is within this bound
                 if (allShapes.TryGetValue(interaction.interactors[i], out Dictionary<Shape, Bounds> potentialInteractors))
                 { //Got a list of shapes of one type, need to see if anything passes the test
@@ -499,9 +502,8 @@ public class NewLog : MonoBehaviour
 
                     Debug.Log("Interaction true: " + anInteraction.ToString());
                     
-                    // Refreshes the notes for the "T1C3S1" entry, not necessarily the shape that
-                    // was checked.
-                    showNotes_Basic2(encycloSHAPEia["T1C3S1"]);
+                    // Refreshes the notes of the shape that was checked.
+                    showNotes_Basic2(currentShape);
                 }
             }
            }

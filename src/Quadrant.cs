@@ -179,7 +179,7 @@ public class Quadrant : MonoBehaviour
         Bounds shapeBounds = shape.GetComponent<Renderer>().bounds;
         Vector3 halfExtents = new Vector3(s / 4, s / 4, s / 4);
         Vector3 localLocation = this.transform.TransformPoint(new Vector3(locationOnQuad.x, heightY, locationOnQuad.z) + shapeBounds.center);
-        Vector3 localLocationCentre = shape.transform.position + shapeBounds.extents;
+        Vector3 localLocationCentre = this.transform.TransformPoint(new Vector3(locationOnQuad.x, heightY, locationOnQuad.z)) + shapeBounds.extents;
         // Extents are shrunk by a tiny amount so a box that only touches a neighbour is not
         // counted as overlapping.
         Vector3 newHalfExtents = shapeBounds.extents - (Vector3.one * 0.000001f);
@@ -331,7 +331,7 @@ public class Quadrant : MonoBehaviour
         // Physics.CheckBox.
         this.generateShapes();
         this.initialised = true;
-        // Disposed on success; OnDestroy only cancels and disposes while initialised is false.
+        // Disposed on success; OnDestroy only cancels while initialised is false.
         this.generationCancelTokenSource.Dispose();
     }
 
@@ -495,9 +495,9 @@ public class Quadrant : MonoBehaviour
         if (!initialised)
         {
             // Cancels in-flight generation so background tasks stop at their next
-            // ThrowIfCancellationRequested.
+            // ThrowIfCancellationRequested. The source is not disposed here, since that work may
+            // still read it; generateEverything disposes it when the cancelled work returns.
             generationCancelTokenSource.Cancel();
-            generationCancelTokenSource.Dispose();
         }
     }
     public void reInitialise(WorldVariableHolder worldVariables)

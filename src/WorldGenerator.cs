@@ -127,6 +127,8 @@ public class WorldGenerator : MonoBehaviour
         inventory.GetComponent<Inventory>().shapeValues = shapeValues;
         Debug.Log("Gave stuff");
         ipsoLocation = new Vector2(ipso.position.x, ipso.position.z);
+        // Update compares against the quadrant Ipso starts in, not one left from an earlier scene.
+        ipsoPastLocation = getQuadrantCoordAtLocation(ipso.position);
         maxPossibleHeight = 0;
         float amp = 1;
         System.Random prng = new System.Random(heightSeed);

@@ -71,11 +71,10 @@ public class BiomeGenerationStarry : MonoBehaviour
         for(int x=0; x<quadAmount; x++){
             for(int z=0; z<quadAmount; z++){
                 int[][] currentValues = getBiomeValues(x, z);
-                // Starting score 16^numberSize; with numberSize 2 that is 256. A candidate must
-                // score strictly below it, so if none does the index stays -1 and indexing
-                // biomeColours fails.
-                int[] winnerPair = new int[2] { -1, (int)Mathf.Pow(16, numberSize)};
-                for(int d=1; d<calcDistance+1; d++){
+                // The starting score is above any candidate's, so the first one checked always
+                // wins over it. A calcDistance of 0 makes one pass at d 0, over the tile itself.
+                int[] winnerPair = new int[2] { -1, int.MaxValue};
+                for(int d=(calcDistance==0)?0:1; d<calcDistance+1; d++){
                     int[][] xPlus = getBiomeValues(x+d,z);
                     int[][] xMinus = getBiomeValues(x-d,z);
                     int[][] zMinus = getBiomeValues(x,z-d);

@@ -58,7 +58,7 @@ static class Play
 
     /// <summary>
     /// A new scene of the example. WorldGenerator's statics outlive a scene: the biome table is
-    /// cleared (Start adds to it) and the last quadrant Ipso stood in is set back to a new process's.
+    /// cleared (Start adds to it).
     /// </summary>
     public static void scene(string name)
     {
@@ -66,7 +66,6 @@ static class Play
         if (name == "world")
         {
             WorldGenerator.biomeConfigDictionary.Clear();
-            WorldGenerator.ipsoPastLocation = Vector2.zero;
         }
         Assert.True(Scenes.build(name));
     }
@@ -142,6 +141,29 @@ public class JobTests
     }
 
     [Fact]
+    public void Check_Log_refreshes_the_checked_shape_whether_or_not_a_hive_is_in_the_lab()
+    {
+        Play.scene("log");
+        Play.run("frames 2");
+        Dictionary<string, ShapeConfig> configs = Play.find("Log").GetComponent<NewLog>().shapeValues.shapeConfigsDictionary;
+        foreach (string id in new[] { "T1C1S1", "T2C1S1" })
+        {
+            configs[id].interactions = new[] { new Interaction { interactors = new[] { id }, interactionType = "SHARE_QUADRANT", causeText = "*" + id + "* in the lab", effectText = "" } };
+        }
+
+        void checkLog(string id, string title, params string[] commands)
+        {
+            string log = Play.console(() => Play.run(commands.Concat(new[] { "button " + id + " Container", "button Add Shape", "frames 2", "button Check Log", "frames 2" }).ToArray()));
+            Assert.DoesNotContain("Exception", log);
+            Assert.Equal(title, Play.text("Selected Shape Title"));
+            Assert.Equal(new[] { id + "-" + id + "(SHARE_QUADRANT) Container" }, Play.childNames("Log Text Content"));
+        }
+        // No hive in the lab, then one.
+        checkLog("T1C1S1", "T1C1S1 - Basic Pyramid");
+        checkLog("T2C1S1", "T2C1S1 - Basic Cube", "button T3C2S2 Container", "button Add Shape", "frames 2");
+    }
+
+    [Fact]
     public void Lab_drag_moves_the_hive_to_the_floored_cell_and_its_bounds_follow()
     {
         Play.scene("log");
@@ -200,6 +222,16 @@ public class JobTests
         Color[] biomes = generator.biomeColours.Select(c => (Color)c).ToArray();
         Assert.Equal(3, biomes.Length);
         Assert.Equal(biomes.OrderBy(c => c.r + 2 * c.g + 4 * c.b), grid.Select(Play.colour).Distinct().OrderBy(c => c.r + 2 * c.g + 4 * c.b));
+
+        // A distance penalty above every hash value, then no neighbours at all: each plane still
+        // takes a biome.
+        foreach (Action change in new Action[] { () => generator.distanceScale = 1000, () => generator.calcDistance = 0 })
+        {
+            change();
+            generator.generate = true;
+            Assert.DoesNotContain("Exception", Play.console(() => Play.run("frames 1")));
+            Assert.False(generator.generate);
+        }
     }
 
     [Fact]

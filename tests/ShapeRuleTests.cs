@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The shape lookups (ShapeValues.chooseShape, Log.findShape) and the logbook's rules
-/// (NewLog.textManager, NewLog.check_Proximity).
+/// (NewLog.textManager, NewLog.check_Proximity, Log.proximityCheck).
 /// </summary>
 public class ShapeRuleTests
 {
@@ -86,7 +86,8 @@ public class ShapeRuleTests
 
     /// <summary>
     /// The stirrer (size 1) is added at the lab spawn; the hive (size 2) dx further along x. With
-    /// proximity 2 the stirrer's bounds reach 1.5 out and the hive's 1 back, so they meet up to dx 2.5: 2.4 is near, 2.6 far.
+    /// proximity 2 the stirrer's bounds reach 0.5 + 2 out and the hive's 1 back, so they meet up to
+    /// dx 3.5: 3.4 is near, 3.6 far. The old logbook's check keeps the same rule.
     /// </summary>
     [Fact]
     public void Check_Proximity_needs_every_interactor_placed_within_the_proximity()
@@ -107,8 +108,24 @@ public class ShapeRuleTests
             return log.check_Proximity(stirrer, interaction, quad);
         }
 
+        bool oldHiveAt(float dx)
+        {
+            EngineHost.NewScene();
+            Scenes.oldlog();
+            Play.console(() => EngineHost.RunFrame());
+            Log log = GameObject.Find("Log").GetComponent<Log>();
+            ShapeConfig[] shapes = JsonHelper.FromJson<ShapeConfig>(Resources.Load<TextAsset>("JSONs/ShapeData").text);
+            ShapeConfig stirrer = shapes.First(s => s.id == "T1C3S1");
+            log.addBasicShapeToLab(stirrer);
+            log.labShapeSpawn += new Vector3(dx, 0, 0);
+            log.addBasicShapeToLab(shapes.First(s => s.id == "T3C2S2"));
+            return log.proximityCheck(stirrer, stirrer.interactions[0], log.mainQuad.GetComponent<LogQuadrant>());
+        }
+
         Assert.False(hiveAt(0, false));
-        Assert.True(hiveAt(2.4f));
-        Assert.False(hiveAt(2.6f));
+        Assert.True(hiveAt(3.4f));
+        Assert.False(hiveAt(3.6f));
+        Assert.True(oldHiveAt(3.4f));
+        Assert.False(oldHiveAt(3.6f));
     }
 }

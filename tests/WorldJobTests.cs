@@ -245,8 +245,22 @@ public class WorldSightJobTests : IClassFixture<BuiltWorld>
         Assert.Equal((Color)ShapeValues.globalPalette.getColour(2), Play.colour(Play.find("Grabber")));
         Assert.Equal((Color)ShapeValues.globalPalette.getColour(3), Play.colour(Play.find("Plug")));
         Assert.Equal(ReflectionProbeRefreshMode.OnAwake, Ipso.probe(Play.find("Ipso Mirror")));
+        IpsoMirror towerMirror = Play.find("Ipso Mirror").GetComponent<IpsoMirror>();
+        towerMirror.setMirrorMode(ReflectionProbeTimeSlicingMode.AllFacesAtOnce);
+        Assert.Equal(ReflectionProbeTimeSlicingMode.AllFacesAtOnce, towerMirror.reflectionProbe.timeSlicingMode);
+        // A mirror whose probe was given in the inspector sets that probe up and starts.
+        IpsoMirror givenMirror = new GameObject("Given Mirror").AddComponent<IpsoMirror>();
+        givenMirror.reflectionProbe = new GameObject("Given Probe").AddComponent<ReflectionProbe>();
+        givenMirror.reflectionProbe.transform.parent = givenMirror.transform;
+        givenMirror.initialise(WorldGenerator.shapeValues.shapeConfigsDictionary["T1C1S2"], WorldGenerator.shapeValues.shapeMeshes["CubeMesh"], 0);
+        Play.run("frames 1");
+        Assert.True(givenMirror.combine);
+        Assert.Equal(ReflectionProbeMode.Realtime, givenMirror.reflectionProbe.mode);
         Light light = Play.find("Skylight").GetComponent<Light>();
         Assert.Equal((LightType.Point, 25f), (light.type, light.range));
+        // The skylight's diamond: both apexes over the centre of its unit base.
+        Bounds diamond = Play.find("Skylight").GetComponent<MeshFilter>().sharedMesh.bounds;
+        Assert.Equal((new Vector3(0.5f, 0, 0.5f), new Vector3(1, 2, 1)), (diamond.center, diamond.size));
 
         Transform grabber = Play.find("Grabber").transform;
         (float x, float roll) = (grabber.localPosition.x, grabber.localEulerAngles.z);
@@ -281,8 +295,11 @@ public class WorldJobTests
     [Fact]
     public void World_streaming_builds_the_row_ahead_and_hides_the_row_behind()
     {
+        // Where an earlier world's Ipso last stood is not where this one starts.
+        WorldGenerator.ipsoPastLocation = new Vector2(0, 3);
         Ipso.world();
         Assert.Null(Play.find("Quadrant [0,8]"));
+        Assert.Null(Play.find("Quadrant [0,-21]"));
         Ipso.collectGrabberAndMirror();
         Play.run("axis Vertical 1", "frames 200", "axis Vertical 0", "frames 20", "wait");
         Assert.InRange(Ipso.body.position.z, 32, 96);
@@ -295,6 +312,32 @@ public class WorldJobTests
             Assert.False(Play.find("Quadrant [" + x + ",-7]").activeSelf);
             Assert.True(Play.find("Quadrant [" + x + ",7]").activeSelf);
         }
+
+        // Across a corner into [1,2]: the row and the column behind are hidden, their corner too.
+        Ipso.walkTo(new Vector3(32, 0, 96), -5);
+        Play.run("wait");
+        IEnumerable<string> shown = EngineHost.AllObjects.Where(o => o.GetComponent<Quadrant>() != null && o.activeSelf).Select(o => o.name);
+        IEnumerable<string> square = Enumerable.Range(0, 225).Select(i => "Quadrant [" + (i / 15 - 6) + "," + (i % 15 - 5) + "]");
+        Assert.Equal(square.OrderBy(n => n), shown.OrderBy(n => n));
+    }
+
+    /// <summary>Destroys the first quadrant in the frame the world starts building it.</summary>
+    class FirstQuadrantDestroyer : MonoBehaviour
+    {
+        void Start()
+        {
+            DestroyImmediate(GameObject.Find("Quadrant [-7,-7]"));
+        }
+    }
+
+    [Fact]
+    public void Quadrant_destroyed_while_it_generates_stops_its_work_quietly()
+    {
+        Play.scene("world");
+        new GameObject("Destroyer").AddComponent<FirstQuadrantDestroyer>();
+        string log = Play.console(() => Play.run("frames 1", "wait"));
+        Assert.Null(Play.find("Quadrant [-7,-7]"));
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
@@ -343,6 +386,12 @@ public class WorldJobTests
 
         Play.run("axis Mouse X 1", "frames 18", "axis Mouse X 0", "click", "frames 3");
         Assert.Equal(new[] { "Grabber" }, Play.childNames("Inventory"));
+        // q takes the only held shape out to combine, e finds nothing to combine it with, q puts it back.
+        string log = Play.console(() => Play.run("key q", "frames 3", "key e", "frames 3"));
+        Assert.DoesNotContain("Exception", log);
+        Assert.Empty(Play.childNames("Inventory"));
+        Play.run("key q", "frames 3");
+        Assert.Equal(new[] { "Grabber" }, Play.childNames("Inventory"));
         Play.run("axis Mouse X -1", "frames 18", "axis Mouse X 0", "click", "frames 3");
         Assert.Equal(new[] { "Grabber", "Ipso Mirror" }, Play.childNames("Inventory"));
         GameObject grabber = Play.find("Grabber"), mirror = Play.find("Ipso Mirror");
@@ -370,8 +419,15 @@ public class WorldJobTests
         Assert.Equal(Ipso.inventory, parent(blue));
 
         Ipso.look(Ipso.ground(8.9f, 26.9f));
-        Play.run("frames 2", "click", "frames 3");
+        Play.run("frames 2");
+        // The overlap box stands where the shape is to go, not where it is now.
+        Quadrant quadrant = parent(mirror).GetComponent<Quadrant>();
+        Vector3 mirrorSpot = quadrant.transform.InverseTransformPoint(Ipso.ground(mirror.transform.position.x, mirror.transform.position.z));
+        Assert.False(quadrant.adoptShape(blue.GetComponent<Shape>(), mirrorSpot));
+        Play.run("click", "frames 3");
         Assert.Equal("Quadrant [0,0]", parent(blue).name);
+        // The mirror left on the ring is focused once, raised by the focus amount.
+        Assert.Equal(0.5f, Play.find("Ipso Mirror").transform.localPosition.y, 3);
         Vector3 local = blue.transform.localPosition;
         Assert.Equal((8f, 26f), (local.x, local.z));
         Assert.Equal(Ipso.ground(8, 26).y, blue.transform.position.y, 2);
