@@ -37,14 +37,19 @@ public class ShapeRuleTests
         }
     }
 
-    [Fact]
-    public void Log_findShape_finds_the_same_bands_whatever_order_the_shapes_are_inserted_in()
+    static Log startOldLog()
     {
         EngineHost.NewScene();
         Scenes.oldlog();
         // Start lists the shapes and fills the equivalent values that sizeCheck reads.
         Play.console(() => EngineHost.RunFrame());
-        Log log = GameObject.Find("Log").GetComponent<Log>();
+        return GameObject.Find("Log").GetComponent<Log>();
+    }
+
+    [Fact]
+    public void Log_findShape_finds_the_same_bands_whatever_order_the_shapes_are_inserted_in()
+    {
+        Log log = startOldLog();
         ShapeConfig[] shapes = JsonHelper.FromJson<ShapeConfig>(Resources.Load<TextAsset>("JSONs/ShapeData all").text);
 
         foreach (IEnumerable<ShapeConfig> order in new[] { shapes, shapes.Reverse(), shapes.OrderBy(s => s.id) })
@@ -110,10 +115,7 @@ public class ShapeRuleTests
 
         bool oldHiveAt(float dx)
         {
-            EngineHost.NewScene();
-            Scenes.oldlog();
-            Play.console(() => EngineHost.RunFrame());
-            Log log = GameObject.Find("Log").GetComponent<Log>();
+            Log log = startOldLog();
             ShapeConfig[] shapes = JsonHelper.FromJson<ShapeConfig>(Resources.Load<TextAsset>("JSONs/ShapeData").text);
             ShapeConfig stirrer = shapes.First(s => s.id == "T1C3S1");
             log.addBasicShapeToLab(stirrer);
