@@ -41,7 +41,7 @@ public class BiomeGenerationStarry : MonoBehaviour
         // One random colour per biome; a biome's colour index is its biome number.
         biomeColours = new Color32[biomeCount];
         for(int m=0; m<biomeCount; m++){
-            biomeColours[m] = new Color32((byte)Random.Range(rangeFrom,rangeTo),(byte)Random.Range(rangeFrom,rangeTo),(byte)Random.Range(rangeFrom,rangeTo),(byte)255);
+            biomeColours[m] = new Color32((byte)Random.Range(rangeFrom,rangeTo),(byte)Random.Range(rangeFrom,rangeTo),(byte)Random.Range(rangeFrom,rangeTo),255);
         }
         currentColourLength = biomeCount;
     }
@@ -55,7 +55,7 @@ public class BiomeGenerationStarry : MonoBehaviour
             if(biomeCount!=currentColourLength){
                 biomeColours = new Color32[biomeCount];
                 for(int m=0; m<biomeCount; m++){
-                    biomeColours[m] = new Color32((byte)Random.Range(rangeFrom, rangeTo),(byte)Random.Range(rangeFrom, rangeTo),(byte)Random.Range(rangeFrom, rangeTo),(byte)255);
+                    biomeColours[m] = new Color32((byte)Random.Range(rangeFrom, rangeTo),(byte)Random.Range(rangeFrom, rangeTo),(byte)Random.Range(rangeFrom, rangeTo),255);
                 }
             }
             currentColourLength = biomeCount;

@@ -181,7 +181,7 @@ public class Inventory : MonoBehaviour {
         // Only the first shape of a rebuild sets this offset, half its size times 360, which is
         // added to every recorded angle.
         if (firstHalfValue == -1) {
-            firstHalfValue = ((float)size / 2) * 360;
+            firstHalfValue = (size / 2) * 360;
         }
 
         Vector3 centerPos = this.transform.position;
@@ -190,14 +190,14 @@ public class Inventory : MonoBehaviour {
         shape.transform.localPosition = shape.transform.localPosition + new Vector3(dist, 0, dist);
         // Half this shape's share of the circle; e.g. sizes 0.5 and 0.5 give 0.25 here, so the
         // first shape is rotated 90 degrees.
-        shapeLocationPercentage += (float)size / allShapeSizes / 2;
-        float rotatePoint = (float)shapeLocationPercentage * 360;
+        shapeLocationPercentage += size / allShapeSizes / 2;
+        float rotatePoint = shapeLocationPercentage * 360;
         shape.transform.RotateAround(centerPos, new Vector3(0f, 1f, 0f), rotatePoint);
         // Rounded to whole degrees and wrapped into 0-359 after the first-shape offset.
         float shapeCenterRotatedAmount = (Mathf.RoundToInt(shape.transform.localEulerAngles.y) + firstHalfValue) % 360;
-        shapeScaleLocations.Add((float)shapeCenterRotatedAmount, shape);
-        orderedShapeCirclePoints.Add(((float)shapeCenterRotatedAmount, shape));
-        shapeLocationPercentage += (float)size / allShapeSizes / 2;
+        shapeScaleLocations.Add(shapeCenterRotatedAmount, shape);
+        orderedShapeCirclePoints.Add((shapeCenterRotatedAmount, shape));
+        shapeLocationPercentage += size / allShapeSizes / 2;
         if (shape.code != "T1C1S2" && shape.code != "IPSOMIRROR" && shape.code != "GRABBER") {
             // The first assignment is overwritten at once; only the display size on the next line
             // takes effect.
@@ -218,7 +218,7 @@ public class Inventory : MonoBehaviour {
 
     Shape CreateShape<Tparam>(string label) where Tparam : Shape {
         var gameObj = new GameObject(label);
-        return (Shape)gameObj.AddComponent<Tparam>();
+        return gameObj.AddComponent<Tparam>();
     }
 
     void rotateShapesByOne() {

@@ -479,18 +479,18 @@ public class Log : MonoBehaviour
     private void addHive2(int keyValue)
     {
         Shape shape = createParticularShape<Hive>("T3C2S2 - Hive");
-        ((UnityEngine.Component)shape).gameObject.layer = 5;
+        shape.gameObject.layer = 5;
 
         GameObject container = new GameObject("T3C2S2 Container");
         container.transform.parent = listContent.transform;
-        ((UnityEngine.Component)shape).transform.parent = container.transform;
+        shape.transform.parent = container.transform;
 
         container.transform.localPosition = new Vector3(0, 0, -50);
         container.transform.localScale = new Vector3(30, 30, 30);
 
         container.AddComponent<RectTransform>();
 
-        ((UnityEngine.Component)shape).gameObject.transform.Rotate(-10, 25, 0);
+        shape.gameObject.transform.Rotate(-10, 25, 0);
         shape.transform.localPosition = new Vector3(-1.2f, -1, 0);
 
         // keyValue keeps these dictionary keys distinct, and Add throws on a repeat.
@@ -630,7 +630,7 @@ public class Log : MonoBehaviour
                 GameObject container = setUpTextContainer(shapeConfig.id + "-" + interaction.interactors[0] + "(" + interaction.interactionType + ")", new Vector3(0, 0, 0), new Vector3(1, 1, 1));
                 TextMeshProUGUI text = container.AddComponent<TextMeshProUGUI>();
                 text.SetText(interaction.causeText + ": " + interaction.effectText);
-                ((UnityEngine.UI.Graphic)text).color = Color.black;
+                text.color = Color.black;
                 text.fontSize = 18;
             }
         }
@@ -664,10 +664,10 @@ public class Log : MonoBehaviour
     public void listBasicShape(ShapeConfig shapeConfig)
     {
         Shape shape = createParticularShape<BasicShape>(shapeConfig.id);
-        ((UnityEngine.Component)shape).gameObject.layer = 5;
+        shape.gameObject.layer = 5;
         setUpContainer(shapeConfig, new Vector3(0, 0, -50), new Vector3(1, 1, 1), shape);
 
-        ((UnityEngine.Component)shape).gameObject.transform.Rotate(-10, 25, 0);
+        shape.gameObject.transform.Rotate(-10, 25, 0);
         shape.transform.localPosition = new Vector3(-36, -36, 0);
         shape.transform.localScale = new Vector3(30, 30, 30);
 
@@ -679,10 +679,10 @@ public class Log : MonoBehaviour
     {
         Shape shape = createParticularShape<Hive>(shapeConfig.id + " - Hive");
         shape.mode = 1;
-        ((UnityEngine.Component)shape).gameObject.layer = 5;
+        shape.gameObject.layer = 5;
         setUpContainer(shapeConfig, new Vector3(0, 0, -50), new Vector3(1, 1, 1), shape);
 
-        ((UnityEngine.Component)shape).gameObject.transform.Rotate(-10, 25, 0);
+        shape.gameObject.transform.Rotate(-10, 25, 0);
         shape.transform.localPosition = new Vector3(-36, -36, 0);
         shape.transform.localScale = new Vector3(30, 30, 30);
 
@@ -693,10 +693,10 @@ public class Log : MonoBehaviour
     {
         Shape shape = createParticularShape<Spec>(shapeConfig.id + " - Spec");
         shape.mode = 1;
-        ((UnityEngine.Component)shape).gameObject.layer = 5;
+        shape.gameObject.layer = 5;
         setUpContainer(shapeConfig, new Vector3(0, 0, -50), new Vector3(1, 1, 1), shape);
 
-        ((UnityEngine.Component)shape).gameObject.transform.Rotate(-10, 25, 0);
+        shape.gameObject.transform.Rotate(-10, 25, 0);
         shape.transform.localPosition = new Vector3(-36, -36, 0);
         shape.transform.localScale = new Vector3(30, 30, 30);
 
@@ -707,7 +707,7 @@ public class Log : MonoBehaviour
     {
         GameObject container = new GameObject(shapeConfig.id + " Container");
         container.transform.parent = listContent.transform;
-        ((UnityEngine.Component)shape).transform.parent = container.transform;
+        shape.transform.parent = container.transform;
 
         container.transform.localPosition = localPosition;
         container.transform.localScale = localScale;
@@ -716,7 +716,7 @@ public class Log : MonoBehaviour
         Image containerImage = container.AddComponent<Image>();
         // The container also works as the clickable tile for selecting this shape in the log.
         containerImage.maskable = true;
-        ((UnityEngine.UI.Graphic)containerImage).color = new Color(Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f));
+        containerImage.color = new Color(Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f));
 
         container.AddComponent<Button>().onClick.AddListener(
             () =>
@@ -767,6 +767,6 @@ public class Log : MonoBehaviour
     {
         GameObject particularShapeObject = new GameObject(label);
         // The GameObject name is the label, which the list functions suffix with the kind.
-        return (Shape)particularShapeObject.AddComponent<Tparam>();
+        return particularShapeObject.AddComponent<Tparam>();
     }
 }

@@ -174,7 +174,7 @@ public class Quadrant : MonoBehaviour
         Debug.Log("Created: " + gridX.ToString() + "," + gridZ.ToString());
         // The surface height uses the same curve and scale as the mesh vertices, plus (sizeNum -
         // 1) / 64 so larger shapes sit slightly higher. For example, sizeNum 5 adds 0.0625.
-        float heightY = meshHeightCurve.Evaluate(heightMap[gridX, gridZ]) * heightScale + ((float)shape.sizeNum - 1) / 64;
+        float heightY = meshHeightCurve.Evaluate(heightMap[gridX, gridZ]) * heightScale + (shape.sizeNum - 1) / 64;
         float s = shape.sizeNum;
         Bounds shapeBounds = shape.GetComponent<Renderer>().bounds;
         Vector3 halfExtents = new Vector3(s / 4, s / 4, s / 4);
@@ -392,11 +392,11 @@ public class Quadrant : MonoBehaviour
 
                         // Stored as [z, x], matching the heightMap[x, z] reads elsewhere only
                         // because the map is square.
-                        values[z, x] = (float)thisHeight;
+                        values[z, x] = thisHeight;
 
                         if (thisHeight > maxValue)
                         {
-                            maxValue = (float)thisHeight;
+                            maxValue = thisHeight;
                         }
                     }
                 }
@@ -461,7 +461,7 @@ public class Quadrant : MonoBehaviour
                     {
                         minValue = savedNoise;
                     }
-                    values[x, z] = (float)savedNoise;
+                    values[x, z] = savedNoise;
                 }
             }
             for (int z = 0; z < this.quadSize; z++)
@@ -727,7 +727,7 @@ public class Quadrant : MonoBehaviour
                     Physics.SyncTransforms();
                     float size = shapeToSpawn.sizeNum;
 
-                    float heightY = meshHeightCurve.Evaluate(this.heightMap[i, j]) * heightScale + ((float)shapeToSpawn.sizeNum - 1) / 64; // -1 due to the bounds extending by 0.5m all around it
+                    float heightY = meshHeightCurve.Evaluate(this.heightMap[i, j]) * heightScale + (shapeToSpawn.sizeNum - 1) / 64; // -1 due to the bounds extending by 0.5m all around it
                     float percentageX = (float)i / this.quadSize; // Get percentage of position on quadrant;
                     float percentageZ = (float)j / this.quadSize;
                     Vector3 shapePosition = new Vector3(i - this.halfWidth, heightY, j - this.halfHeight);

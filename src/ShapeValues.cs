@@ -96,7 +96,7 @@ public class ShapeValues : MonoBehaviour
 
         // Throws KeyNotFoundException if the config names a mesh other than the three registered
         // keys.
-        shape.initialise((ShapeConfig)shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
+        shape.initialise(shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
 
         return shape;
     }
@@ -104,7 +104,7 @@ public class ShapeValues : MonoBehaviour
     public Shape create_SpecShape(ShapeConfig shapeConfig, int mode=0) {
         Shape shape = createParticularShape<Spec>(shapeConfig.name);
 
-        shape.initialise((ShapeConfig)shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
+        shape.initialise(shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
 
         return shape;
     }
@@ -112,7 +112,7 @@ public class ShapeValues : MonoBehaviour
     public Shape create_HiveShape(ShapeConfig shapeConfig, int mode=0) {
         Shape shape = createParticularShape<Hive>(shapeConfig.name);
 
-        shape.initialise((ShapeConfig)shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
+        shape.initialise(shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
 
         return shape;
     }
@@ -120,7 +120,7 @@ public class ShapeValues : MonoBehaviour
     public Shape create_MirrorShape(ShapeConfig shapeConfig, int mode = 0) {
         Shape shape = createParticularShape<IpsoMirror>(shapeConfig.name);
 
-        shape.initialise((ShapeConfig)shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
+        shape.initialise(shapeConfig, shapeMeshes[shapeConfig.mesh], mode);
 
         return shape;
     }

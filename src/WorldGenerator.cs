@@ -88,10 +88,10 @@ public class WorldGenerator : MonoBehaviour
     private void populateBiomeConfigDictionary()
     {
         biomeConfigDictionary.Add(0, new Biome("Null Biome", 0, 0, 0, 0, Color.black));
-        biomeConfigDictionary.Add(1, new Biome("C1 Biome", 1, 0, 0, 0.5f, (Color)globalPalette.getPastelColour(0)));
-        biomeConfigDictionary.Add(2, new Biome("C2 Biome", 2, 0, 0, 0.75f, (Color)globalPalette.getPastelColour(1)));
-        biomeConfigDictionary.Add(3, new Biome("C3 Biome", 3, 0, 0, 1, (Color)globalPalette.getPastelColour(2)));
-        biomeConfigDictionary.Add(4, new Biome("C4 Biome", 4, 50, 0, 0.25f, (Color)globalPalette.getPastelColour(3)));
+        biomeConfigDictionary.Add(1, new Biome("C1 Biome", 1, 0, 0, 0.5f, globalPalette.getPastelColour(0)));
+        biomeConfigDictionary.Add(2, new Biome("C2 Biome", 2, 0, 0, 0.75f, globalPalette.getPastelColour(1)));
+        biomeConfigDictionary.Add(3, new Biome("C3 Biome", 3, 0, 0, 1, globalPalette.getPastelColour(2)));
+        biomeConfigDictionary.Add(4, new Biome("C4 Biome", 4, 50, 0, 0.25f, globalPalette.getPastelColour(3)));
     }
 
     void Start()
@@ -475,7 +475,7 @@ public class WorldGenerator : MonoBehaviour
             quadrant.transform.position = quadPosition;
             quadrant.transform.parent = parent;
             quadrant.transform.localScale = new Vector3(1, worldVariables.quadrantHeightScale, 1);
-            quadrantScript = quadrant.GetComponent<Quadrant>() as Quadrant;
+            quadrantScript = quadrant.GetComponent<Quadrant>();
             this.location = location;
             this.biome = biome;
             this.worldVariables = worldVariables;
