@@ -34,7 +34,6 @@ public class BiomeTestGenerator : MonoBehaviour
     /// </summary>
     private void planeBiomeGivenDistanceLowestValue(int quadX, int quadZ, int distance){
         int[] mainValues =planeValues(quadX, quadZ);
-        int[] mainValues2 =planeValues2(quadX, quadZ);
         // Sentinel 257 lies above any value below 257, so the first real candidate always replaces
         // -1.
         int[] winner = new int[2]{-1,257};

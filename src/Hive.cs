@@ -139,9 +139,6 @@ public class Hive : Shape
             if (this.quadrantShapeDictionary.ContainsKey("T1C3S1") && (!this.shapsAngry))
             {
                 shapsAngry = true;
-                
-                ParticleSystemRenderer reModel = madShaps.GetComponent<ParticleSystemRenderer>();
-                ParticleSystemRenderer gmModel = happyShaps.GetComponent<ParticleSystemRenderer>();
 
                 madShaps.GetComponent<ParticleSystem>().Play();
                 happyShaps.GetComponent<ParticleSystem>().Stop();
@@ -149,9 +146,6 @@ public class Hive : Shape
             else if (shapsAngry && (!this.quadrantShapeDictionary.ContainsKey("T1C3S1")))
             {
                 shapsAngry = false;
-
-                ParticleSystemRenderer reModel = happyShaps.GetComponent<ParticleSystemRenderer>();
-                ParticleSystemRenderer gmModel = madShaps.GetComponent<ParticleSystemRenderer>();
 
                 happyShaps.GetComponent<ParticleSystem>().Play();
                 madShaps.GetComponent<ParticleSystem>().Stop();

@@ -158,8 +158,6 @@ public class IpsoMirror : Shape
         Material[] mats = meshRend.materials;
         mats[0] = (Material)Resources.Load(shapeMaterial);
         meshRend.materials = mats;
-
-        Mesh mesh = GetComponent<MeshFilter>().mesh;
     }
 
     public override void setZero_WorldMode()

@@ -8,9 +8,6 @@ public class MeshGenerator
     public static QuadrantMesh generateTerrainMesh(float[,] heightMap, float heightMultiplier, AnimationCurve heightCurve, int levelOfDetail){
         int width = heightMap.GetLength(0);
         int height = heightMap.GetLength(1);
-        // Unused here; vertices use meshWidth and meshHeight instead, which centre the same way.
-        float topLeftX = (width-1)/-2f;
-        float topLeftZ = (height-1)/2f;
         float meshWidth = (width-1)/2f;
         float meshHeight = (height-1)/2f;
 

@@ -168,17 +168,13 @@ public class Quadrant : MonoBehaviour
     {
         // Flushes pending transform changes so the CheckBox below sees current collider positions.
         Physics.SyncTransforms();
-        var shapeAreaSize = shape.sizeNum;
         var (gridX, gridZ) = vectorToGrid(locationOnQuad);
         Debug.Log("Given: " + locationOnQuad.x.ToString() + "," + locationOnQuad.z.ToString());
         Debug.Log("Created: " + gridX.ToString() + "," + gridZ.ToString());
         // The surface height uses the same curve and scale as the mesh vertices, plus (sizeNum -
         // 1) / 64 so larger shapes sit slightly higher. For example, sizeNum 5 adds 0.0625.
         float heightY = meshHeightCurve.Evaluate(heightMap[gridX, gridZ]) * heightScale + (shape.sizeNum - 1) / 64;
-        float s = shape.sizeNum;
         Bounds shapeBounds = shape.GetComponent<Renderer>().bounds;
-        Vector3 halfExtents = new Vector3(s / 4, s / 4, s / 4);
-        Vector3 localLocation = this.transform.TransformPoint(new Vector3(locationOnQuad.x, heightY, locationOnQuad.z) + shapeBounds.center);
         Vector3 localLocationCentre = this.transform.TransformPoint(new Vector3(locationOnQuad.x, heightY, locationOnQuad.z)) + shapeBounds.extents;
         // Extents are shrunk by a tiny amount so a box that only touches a neighbour is not
         // counted as overlapping.
@@ -657,8 +653,6 @@ public class Quadrant : MonoBehaviour
             {
                 int width = heightMap.GetLength(0);
                 int height = heightMap.GetLength(1);
-                float topLeftX = (width - 1) / -2f;
-                float topLeftZ = (height - 1) / 2f;
                 float topLeftMeshX = (width - 1) / 2f;
                 float topLeftMeshZ = (height - 1) / 2f;
                 // Level of detail n samples every 2^n vertices. For example, width 65 at level 2
@@ -728,15 +722,11 @@ public class Quadrant : MonoBehaviour
                     float size = shapeToSpawn.sizeNum;
 
                     float heightY = meshHeightCurve.Evaluate(this.heightMap[i, j]) * heightScale + (shapeToSpawn.sizeNum - 1) / 64; // -1 due to the bounds extending by 0.5m all around it
-                    float percentageX = (float)i / this.quadSize; // Get percentage of position on quadrant;
-                    float percentageZ = (float)j / this.quadSize;
                     Vector3 shapePosition = new Vector3(i - this.halfWidth, heightY, j - this.halfHeight);
-                    float size2 = (float)shapeToSpawn.sizeNum;
-                    Vector3 shapePosition1 = new Vector3(i - this.halfWidth, heightY, j - this.halfHeight);
                     // This box uses sizeNum squared rather than bounds, so it is much larger than
                     // in adoptShape.
-                    Vector3 thisHalfSize = new Vector3(size2 * size2, size2 * size2, size2 * size2);
-                    Vector3 offset = (shapePosition1 - Vector3.Scale(thisHalfSize, new Vector3(0.5f, 0.5f, 0.5f)));
+                    Vector3 thisHalfSize = new Vector3(size * size, size * size, size * size);
+                    Vector3 offset = (shapePosition - Vector3.Scale(thisHalfSize, new Vector3(0.5f, 0.5f, 0.5f)));
                     if (!Physics.CheckBox(
                         this.transform.TransformPoint(offset),
                         thisHalfSize,

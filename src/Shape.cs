@@ -179,8 +179,6 @@ public abstract class Shape : MonoBehaviour
         Material[] mats = meshRend.sharedMaterials;
         mats[0] = (Material)Resources.Load(shapeMaterial);
         meshRend.sharedMaterials = mats;
-
-        Mesh mesh = GetComponent<MeshFilter>().mesh;
     }
 
     public virtual void setPlacementMaterial()
@@ -190,8 +188,6 @@ public abstract class Shape : MonoBehaviour
         Material[] mats = meshRend.sharedMaterials;
         mats[0] = (Material)Resources.Load("Materials/Shapes/PlacementMaterial");
         meshRend.sharedMaterials = mats;
-
-        Mesh mesh = GetComponent<MeshFilter>().mesh;
 
         // renderer.material makes a per-object copy of the placement material before setting its
         // tint.
