@@ -176,16 +176,16 @@ public class WorldGenerator : MonoBehaviour
     private void spawnInitialQuadrants()
     {
         
-        Vector2 quadrantCoHord = getQuadrantCoordAtLocation(ipso.position);
+        Vector2 quadrantCoord = getQuadrantCoordAtLocation(ipso.position);
         // Initial quadrants are built synchronously, unlike later ones which go through
         // quadrantsToDraw.
         for (int i = -quadrantViewDistance; i <= quadrantViewDistance; i++)
         {
             for (int j = -quadrantViewDistance; j <= quadrantViewDistance; j++)
             {
-                Vector2 newQuadCoHord = new Vector2(quadrantCoHord.x + i, quadrantCoHord.y + j);
-                QuadrantManager quadrant = new QuadrantManager(newQuadCoHord, quadrantSize, transform, calculateBiome((int)newQuadCoHord.x, (int)newQuadCoHord.y), worldVariables);
-                quadrantDictionary.Add(newQuadCoHord, quadrant);
+                Vector2 newQuadCoord = new Vector2(quadrantCoord.x + i, quadrantCoord.y + j);
+                QuadrantManager quadrant = new QuadrantManager(newQuadCoord, quadrantSize, transform, calculateBiome((int)newQuadCoord.x, (int)newQuadCoord.y), worldVariables);
+                quadrantDictionary.Add(newQuadCoord, quadrant);
                 quadrant.initialiseQuadrant();
             }
         }
@@ -389,14 +389,14 @@ public class WorldGenerator : MonoBehaviour
 
     public int biomeHashScore(int quadX, int quadZ, int biomeNum, string biomeSeed)
     {
-        Hash128 grassScore = new Hash128();
-        grassScore.Append(biomeSeed);
-        grassScore.Append(quadX);
-        grassScore.Append(quadZ);
-        grassScore.Append(biomeNum);
+        Hash128 biomeScoreHash = new Hash128();
+        biomeScoreHash.Append(biomeSeed);
+        biomeScoreHash.Append(quadX);
+        biomeScoreHash.Append(quadZ);
+        biomeScoreHash.Append(biomeNum);
         // Takes the first biomeValueDigits hex characters of the hash, so the score range is 0 to
         // 16^digits - 1, 0..65535 for four digits.
-        return Convert.ToInt32(grassScore.ToString().Substring(0, biomeValueDigits), 16);
+        return Convert.ToInt32(biomeScoreHash.ToString().Substring(0, biomeValueDigits), 16);
     }
 
     /// <summary>
@@ -405,16 +405,16 @@ public class WorldGenerator : MonoBehaviour
     /// </summary>
     public void generateSeeds()
     {
-        Hash128 heightScore = new Hash128();
-        heightScore.Append(birthSeed);
-        shapeLocationSeed = heightScore.ToString();
-        heightScore.Append(1);
-        diamondLocationSeed = heightScore.ToString();
-        heightScore.Append(2);
-        biomeSeed = heightScore.ToString();
-        heightScore.Append(3);
+        Hash128 seedHash = new Hash128();
+        seedHash.Append(birthSeed);
+        shapeLocationSeed = seedHash.ToString();
+        seedHash.Append(1);
+        diamondLocationSeed = seedHash.ToString();
+        seedHash.Append(2);
+        biomeSeed = seedHash.ToString();
+        seedHash.Append(3);
         // Four hex digits give a heightSeed from 0 to 65535.
-        heightSeed = Convert.ToInt32(heightScore.ToString().Substring(0, 4), 16);
+        heightSeed = Convert.ToInt32(seedHash.ToString().Substring(0, 4), 16);
     }
 
     public class BiomeManager
