@@ -108,7 +108,7 @@ public class Inventory : MonoBehaviour {
             // allShapeSizes must equal the sum of sizes of held shapes, since setLocation divides
             // each size by it to get that shape's share of the circle.
             allShapeSizes += size;
-            return createFunction(shapeConfig, 3);
+            return createFunction(shapeConfig, (int)Quadrant.QuadrantModes.inventory);
         }
         catch {
             Debug.Log("ERROR" + shapeConfig.id + ":" + shapeConfig.name + ":" + shapeConfig.createFunction);
@@ -510,7 +510,7 @@ public class Inventory : MonoBehaviour {
         // Adds to the current position, so a shape focused without being lowered first rises by
         // another focusAmount.
         focusedShape.transform.localPosition = focusedShape.transform.localPosition + new Vector3(0, focusAmount, 0);
-        focusedShape.setSpin(5f);
+        focusedShape.setSpin(spinSpeed);
     }
 
     void deFocusShape() {

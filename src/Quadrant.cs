@@ -764,7 +764,7 @@ public class Quadrant : MonoBehaviour
     {
         // Logs which config failed before rethrowing, for example a createFunction with no
         // matching delegate.
-        try { return shapeValues.shapeDelegates[shapeConfig.createFunction](shapeConfig, 0); }
+        try { return shapeValues.shapeDelegates[shapeConfig.createFunction](shapeConfig, (int)QuadrantModes.waiting); }
         catch
         {
             Debug.Log(shapeConfig.id + ":" + shapeConfig.name + ":" + shapeConfig.createFunction);
